@@ -86,9 +86,11 @@ namespace BRASATEC.Analysis
             if (File.Exists(strFileName))
                 this.Dispose();
 
-            // Each call to GetWriter starts a new temporary file; the offsets and lengths already
-            // recorded are kept and not cleared.
+            // Each call to GetWriter starts a new temporary file and an empty list.
             strFileName = Path.GetTempFileName();
+            lstOffsets.Clear();
+            lstLengths.Clear();
+            cache = new Cache<int, T>(CacheSize);
 
             // Delay memmap creation until we create the writer.  This way I won't memmap file that doesn't exist...
             return new RespondentListWriter
