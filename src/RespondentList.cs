@@ -105,8 +105,10 @@ namespace BRASATEC.Analysis
                         if (!File.Exists(strFileName))
                             throw new Exception("The respondent list has not been created.");
                         // The map can only be opened once the write stream has been closed, which
-                        // is why this runs from the writer's Close.
-                        mmf = MemoryMappedFile.CreateFromFile(strFileName);
+                        // is why this runs from the writer's Close. An empty file can't be mapped,
+                        // and a list with no records never reads it.
+                        if (this.Count > 0)
+                            mmf = MemoryMappedFile.CreateFromFile(strFileName);
                     }
                 }
             };

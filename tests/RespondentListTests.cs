@@ -44,6 +44,17 @@ namespace BRASATEC.Analysis.Tests
         }
 
         [Fact]
+        public void ClosingAWriterWithNoRecordsLeavesAnEmptyList()
+        {
+            using (RespondentList<Record> list = new RespondentList<Record>())
+            {
+                list.GetWriter().Close();
+
+                Assert.Equal(0, list.Count);
+            }
+        }
+
+        [Fact]
         public void ASecondWriterReplacesTheRecords()
         {
             using (RespondentList<Record> list = new RespondentList<Record>())
