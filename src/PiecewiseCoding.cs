@@ -16,7 +16,7 @@ namespace BRASATEC.Analysis
         {
             // With values {10, 20, 40} there are 2 pivots past the first, so 10 maps to -2, 40
             // maps to 2 and 20 maps to -2 + 2*10*2/30, about -0.67.
-            double num_pivots_z = (double)(values.Count() - 1);
+            double num_pivots_z = values.Count() - 1;
             double min = values.Min(), max = values.Max();
             // If all values are equal, max - min is zero and the result is not a finite number.
             return 2.0 * (value - min) * num_pivots_z / (max - min) - num_pivots_z;
