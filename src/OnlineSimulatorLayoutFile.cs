@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 namespace BRASATEC.Analysis
@@ -39,7 +40,7 @@ namespace BRASATEC.Analysis
 
                 if (null != colDemographics)
                 {
-                    string[] arrDems = System.Linq.Enumerable.ToArray(colDemographics);
+                    string[] arrDems = colDemographics.ToArray();
                     for (int dem = 0; dem < arrDems.Length; ++dem)
                     {
                         writer.WriteStartElement("variable");
@@ -74,7 +75,7 @@ namespace BRASATEC.Analysis
                     // This enumerates colDemographics a second time, so the sequence must yield
                     // the same items on both passes or the column numbers will not match the
                     // demographics written above.
-                    nCurCSVIndex += System.Linq.Enumerable.Count(colDemographics);
+                    nCurCSVIndex += colDemographics.Count();
                 }
 
                 // Columns are handed out strictly in this order: attributes, then interactions,
